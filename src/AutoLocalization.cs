@@ -1,0 +1,30 @@
+using UnityEngine;
+using TMPro;
+
+public class AutoLocalization : MonoBehaviour {
+	public string XML_Key;
+	private TMP_Text Field_Label;
+
+	void OnEnable() {
+		Localization.OnLanguageChanged += this.OnChangeLanguage;
+	}
+	
+	void OnDisable() {
+		Localization.OnLanguageChanged -= this.OnChangeLanguage;
+	}
+
+	void Awake() {
+		// Needs a TMP_Text on the same GameObject.
+		Field_Label = this.GetComponent<TMP_Text>();
+	}
+
+	// Use this for initialization
+	void Start () {
+		// The subscription only catches later changes, so the current language is applied here.
+		OnChangeLanguage();
+	}
+	
+	private void OnChangeLanguage() {
+		Field_Label.text = Localization.GetText(XML_Key);
+	}
+}
