@@ -153,10 +153,12 @@ public class Game : MonoBehaviour {
 
 	private void OnEnable() {
 		Game.ChangeLevelEvent += this.SetupGame;
+		Database.ApplySettingsDataEvent += this.ApplySettings;
 	}
 	
 	private void OnDisable() {
 		Game.ChangeLevelEvent -= this.SetupGame;
+		Database.ApplySettingsDataEvent -= this.ApplySettings;
 	}
 
 	/// <summary>
@@ -176,6 +178,12 @@ public class Game : MonoBehaviour {
         if (DEBUG_On) StartGame();
         else Game.ShowUI(UITypes.Intro);
     }
+
+	private void ApplySettings() {
+		LevelAvailable = Database.GameSettingsData.LevelAvailable;
+		MasterVolume = Database.GameSettingsData.AudioVolume;
+		QualitySettings.SetQualityLevel(Database.GameSettingsData.Quality);
+	}
     
     void Update() {
 		if(!DEBUG_On) return;

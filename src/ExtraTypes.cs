@@ -1,0 +1,4 @@
+public enum ExtraTypes
+{
+    Lock, Blocked, Unknown, Ghost
+}

@@ -1,0 +1,4 @@
+public enum FXTypes
+{
+    PreviewPosition, Unknown, Cage, Explosion
+}

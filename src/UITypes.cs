@@ -1,0 +1,4 @@
+public enum UITypes
+{
+    Intro, LevelChange, Tutorial, LevelComplete, GameOver, DEMO, Toolbox
+}
