@@ -43,7 +43,7 @@ public class Data : System.ICloneable {
 [MessagePackObject(false)]
 public class GameSettings : System.ICloneable {
 	[Key(0)] public int LevelAvailable = 1;
-	[Key(1)] public float AudioVolume = 1f;
+	[Key(1)] public double AudioVolume = 1f;
 	[Key(2)] public int Quality = 5;
 	[Key(3)] public bool FX_Antialiasing = true;
 	[Key(4)] public bool FX_AmbientOcclusion = true;

@@ -181,7 +181,7 @@ public class Game : MonoBehaviour {
 
 	private void ApplySettings() {
 		LevelAvailable = Database.GameSettingsData.LevelAvailable;
-		MasterVolume = Database.GameSettingsData.AudioVolume;
+		MasterVolume = (float)Database.GameSettingsData.AudioVolume;
 		QualitySettings.SetQualityLevel(Database.GameSettingsData.Quality);
 	}
     
@@ -198,12 +198,12 @@ public class Game : MonoBehaviour {
 			Game.ToggleHUD(true);
 		}
 		if (Input.GetKeyDown(KeyCode.G)) {
-            // Destroy is deferred to the end of the frame, so childCount stays fixed while this
-            // loops.
+            // Each element is marked dead at once, so LevelComplete below sees a cleared stage; the
+            // objects go later, so childCount stays fixed while this loops.
             for (int i = 0; i < Instance.transform.childCount; i++)
             {
                 Element e = Instance.transform.GetChild(i).GetComponent<Element>();
-                Destroy(e.gameObject);
+                e.DestroyElement();
             }
             Game.CanContinue = true;
 			Game.LevelComplete();
