@@ -69,8 +69,8 @@ public static class Example
         storage.ExtraList = Values<ExtraTypes>().Select(t => new StorageExtraClass { Type = t, Prefab = t == ExtraTypes.Ghost ? Prefab<Extra_Ghost>("Ghost") : Prefab<Resource>(t.ToString()) }).ToList();
         storage.FxList = Values<FXTypes>().Select(t => new StorageFXClass { Type = t, Prefab = t == FXTypes.Explosion ? ExplosionPrefab() : Prefab<Resource>(t.ToString()), SFX = Clip("FX_" + t) }).ToList();
         storage.UIList = Values<UITypes>().Select(t => new StorageUIClass { Type = t, Prefab = Prefab<UI>(t.ToString()) }).ToList();
-        storage.AudioList = Values<AudioTypes>().Skip(1).Select(t => new StorageAudioClass { Type = t, Clip = Clip(t.ToString()) }).ToList();
-        storage.MaterialList = Values<ElementTypes>().Take(4).Select(t => new StorageMaterialClass { Type = t, Material = new Material { name = t.ToString() } }).ToList();
+        storage.AudioList = Values<AudioTypes>().Where(t => t != AudioTypes.None).Select(t => new StorageAudioClass { Type = t, Clip = Clip(t.ToString()) }).ToList();
+        storage.MaterialList = Values<ElementTypes>().Where(t => t <= ElementTypes.Box_Yellow).Select(t => new StorageMaterialClass { Type = t, Material = new Material { name = t.ToString() } }).ToList();
         storage.TutorialList = new List<StorageTutorialClass> { new StorageTutorialClass { Index = 1, IsAvailable = true, Title = "Drag a box", AchievementLabel = "Tutorial", Graphic = new Sprite() } };
         storage.ResolutionList = new List<ScreenResolutionClass>();
 

@@ -76,19 +76,21 @@ public class LeanTween : MonoBehaviour
 
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
-        LTDescr d = Add(gameObject, time);
-        Vector3 from = Vector3.zero;
-        d.begin = () => from = gameObject.transform.position;
-        d.apply = r => gameObject.transform.position = Vector3.LerpUnclamped(from, to, r);
-        return d;
+        return Vector(gameObject, time, () => gameObject.transform.position, v => gameObject.transform.position = v, to);
     }
 
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
+        return Vector(gameObject, time, () => gameObject.transform.localScale, v => gameObject.transform.localScale = v, to);
+    }
+
+    // From the value when the tween starts, after its delay, to the target.
+    static LTDescr Vector(GameObject gameObject, float time, Func<Vector3> get, Action<Vector3> set, Vector3 to)
+    {
         LTDescr d = Add(gameObject, time);
         Vector3 from = Vector3.zero;
-        d.begin = () => from = gameObject.transform.localScale;
-        d.apply = r => gameObject.transform.localScale = Vector3.LerpUnclamped(from, to, r);
+        d.begin = () => from = get();
+        d.apply = r => set(Vector3.LerpUnclamped(from, to, r));
         return d;
     }
 

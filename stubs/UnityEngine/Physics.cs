@@ -1,11 +1,11 @@
 // Stand-in for the Unity engine's physics: box colliders, and raycasts against them.
 namespace UnityEngine
 {
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public abstract Bounds bounds { get; }
     }
 
     public class BoxCollider : Collider
