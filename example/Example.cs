@@ -29,7 +29,7 @@ public static class Example
         for (string line = Console.ReadLine(); line != null && line.Trim() != "quit"; line = Console.ReadLine())
         {
             try { Run(line); }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) { Console.WriteLine("bad command: " + line); }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) { Console.WriteLine("bad command: " + line + " (" + e.Message + ")"); }
         }
     }
 
