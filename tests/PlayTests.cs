@@ -9,7 +9,7 @@ public class PlayTests : Session
     public void StartShowsIntroThenBuildsLevelOneWithItsTutorial()
     {
         Assert.Contains("screen Intro opened", Start());
-        string shown = Run("play", "wait 3");
+        string shown = Play(1);
         Assert.Contains("HUD on", shown);
         Assert.Contains("screen LevelChange opened", shown);
         Assert.Contains("screen Tutorial opened", shown);
@@ -20,8 +20,8 @@ public class PlayTests : Session
     [Fact]
     public void MatchRemovesTheRunAndTheBoxAboveFalls()
     {
-        Start();
-        Run("play", "wait 3", "add Box_Blue 1 1 0");
+        Play(1);
+        Run("add Box_Blue 1 1 0");
         Assert.Contains("sound SFX_Combination", Run("drag 3 0 0 2 0", "wait 2"));
         Assert.Equal("box Box_Blue 1 0 0", Boxes());
         Assert.Contains("credit 1", Run("board"));
@@ -30,8 +30,7 @@ public class PlayTests : Session
     [Fact]
     public void WrongMovePlaysTheErrorAndRebuildsTheLevel()
     {
-        Start();
-        Run("play", "wait 3");
+        Play(1);
         Assert.Contains("sound SFX_Error", Run("drag 3 0 0 3 1", "wait 2"));
         Assert.Equal("box Box_Red 0 0 0|box Box_Red 1 0 0|box Box_Red 3 0 0", Boxes());
     }
@@ -39,8 +38,7 @@ public class PlayTests : Session
     [Fact]
     public void ClearedLevelUnlocksAndLoadsTheNext()
     {
-        Start();
-        Run("play", "wait 3");
+        Play(1);
         Assert.Contains("screen LevelComplete opened", Run("drag 3 0 0 2 0", "wait 1"));
         Assert.Equal(2, Game.LevelAvailable);
         Assert.Contains("level 2", Run("wait 4", "board"));
@@ -49,9 +47,7 @@ public class PlayTests : Session
     [Fact]
     public void LastLevelShowsGameOverAndTheMasterAchievement()
     {
-        Start();
-        Game.LevelAvailable = 3;
-        Run("play", "wait 3");
+        Play(3);
         string shown = Run("drag 3 0 0 2 0", "wait 3");
         Assert.Contains("screen GameOver opened", shown);
         Assert.Contains("achievement Master", shown);
@@ -60,10 +56,7 @@ public class PlayTests : Session
     [Fact]
     public void DemoStopsAtLevelTen()
     {
-        Start(demo: true);
-        while (Database.Data.LevelList.Count < 11) Database.Data.LevelList.Add(Database.Data.LevelList[0]);
-        Game.LevelAvailable = 10;
-        Run("play", "wait 3");
+        Play(10, demo: true);
         string shown = Run("drag 3 0 0 2 0", "wait 1");
         Assert.Contains("screen DEMO opened", shown);
         Assert.DoesNotContain("LevelComplete", shown);
@@ -72,9 +65,8 @@ public class PlayTests : Session
     [Fact]
     public void PinnedStaysHiddenIsRevealedLockedIsUnlocked()
     {
-        Start();
-        Game.LevelAvailable = 2;
-        Run("play", "wait 3", "drag 0 0 0 0 1", "wait 1");
+        Play(2);
+        Run("drag 0 0 0 0 1", "wait 1");
         Assert.Contains("box Box_Red 0 0 0 pinned", Boxes());
         Run("drag 3 0 0 2 0", "wait 0.5");
         Assert.Equal("box Box_Green 1 0 0|box Box_Green 1 0 1 locked|box Box_Green 1 0 2|box Box_Green 2 0 1|box Box_Green 4 0 1", Boxes());
@@ -95,9 +87,7 @@ public class PlayTests : Session
     [Fact]
     public void ChameleonTakesTheBoardsColoursInTurn()
     {
-        Start();
-        Game.LevelAvailable = 3;
-        Run("play", "wait 3");
+        Play(3);
         Box_Chameleon chameleon = Object.FindObjectsOfType<Box_Chameleon>()[0];
         ElementTypes first = chameleon.Type;
         float fill = chameleon.FieldClockTimerList[0].fillAmount;
@@ -106,6 +96,18 @@ public class PlayTests : Session
         Run("wait 1");
         Assert.NotEqual(first, chameleon.Type);
         Assert.Contains(chameleon.Type, new[] { ElementTypes.Box_Red, ElementTypes.Box_Blue });
+    }
+
+    /// <summary>
+    /// Starts with that level unlocked and plays it; a demo start gets copies of level 1 up to one
+    /// past it, so the level is not the last.
+    /// </summary>
+    string Play(int level, bool demo = false)
+    {
+        Start(demo: demo);
+        while (demo && Database.Data.LevelList.Count <= level) Database.Data.LevelList.Add(Database.Data.LevelList[0]);
+        Game.LevelAvailable = level;
+        return Run("play", "wait 3");
     }
 
     /// <summary>Places the boxes ("TYPE X Y Z [hidden|locked]"), checks for runs, and lets 0.3 s pass.</summary>
