@@ -7,6 +7,8 @@ public class AutoLocalization : MonoBehaviour {
 
 	void OnEnable() {
 		Localization.OnLanguageChanged += this.OnChangeLanguage;
+		// A change made while disabled was missed, so the current language is applied again here.
+		OnChangeLanguage();
 	}
 	
 	void OnDisable() {

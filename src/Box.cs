@@ -163,9 +163,9 @@ public class Box : Element
             // queued because revealing can create new matches.
             if (i > 0 && i < _brokenItemsList.Count - 1)
             {
-                if (_sequence[i].IsUnknown || _sequence[i].IsLocked)
+                if (_brokenItemsList[i].IsUnknown || _brokenItemsList[i].IsLocked)
                 {
-                    _sequence[i].RemoveBox();
+                    _brokenItemsList[i].RemoveBox();
                     DelayCheckAgain();
                 }
             }

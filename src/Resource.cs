@@ -43,6 +43,15 @@ public class Resource : MonoBehaviour
         Destroy(gameObject);
     }
 
+    void OnDestroy()
+    {
+        // Frees this renderer's copy of the material, which Unity does not free with the object.
+        if (RendererComponent)
+        {
+            Destroy(RendererComponent.material);
+        }
+    }
+
     internal void SetEmissiveColor(Color _color)
     {
         if (RendererComponent)

@@ -85,6 +85,13 @@ public class EditorTests : Session
         Start();
         Assert.Contains("label Play: Play", Run("board"));
         Assert.Contains("label Play: Jouer", Run("language fr", "board"));
+
+        // A label that is off while the language changes shows the new language when it is back on.
+        GameObject label = Object.FindObjectsOfType<AutoLocalization>()[0].gameObject;
+        label.SetActive(false);
+        Run("language en");
+        label.SetActive(true);
+        Assert.Contains("label Play: Play", Run("board"));
     }
 
     [Fact]
