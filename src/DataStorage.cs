@@ -32,7 +32,7 @@ public class Data : System.ICloneable {
     /// <summary>
     /// The copy is shallow, so clones share the same LevelList.
     /// </summary>
-    public object Clone() { return (Data)this.MemberwiseClone(); }
+    public object Clone() { return this.MemberwiseClone(); }
     public Data() { }
 }
 
@@ -55,7 +55,7 @@ public class GameSettings : System.ICloneable {
     /// <summary>
     /// Clones share the same Resolution object.
     /// </summary>
-    public object Clone() { return (GameSettings)this.MemberwiseClone(); }
+    public object Clone() { return this.MemberwiseClone(); }
     public GameSettings() { }
 }
 

@@ -378,7 +378,7 @@ public class Game : MonoBehaviour {
 		StorageUIClass _class = Storage.GetUI(_type);
 		// Each call adds a new instance. Last sibling draws on top. The prefab must carry a UI
 		// component.
-		GameObject _go = Instantiate(_class.Prefab, Storage.Instance.UIStage, false) as GameObject;
+		GameObject _go = Instantiate(_class.Prefab, Storage.Instance.UIStage, false);
 		_go.GetComponent<UI>().SetAttributes(_data, _callback);
         _go.GetComponent<UI>().UIType = _type;
 		_go.transform.SetAsLastSibling();
