@@ -116,10 +116,10 @@ public class Box : Element
 
         // The key colour is the first visible box that is neither special nor bomb; special, bomb
         // and hidden boxes act as wildcards for it.
-        Box keyType = _sequence.FirstOrDefault(x => x.Type != ElementTypes.Box_Special && x.Type != ElementTypes.Box_Bomb && x.IsUnknown == false);
-        if (keyType != null)
+        Box keyBox = _sequence.FirstOrDefault(x => x.Type != ElementTypes.Box_Special && x.Type != ElementTypes.Box_Bomb && x.IsUnknown == false);
+        if (keyBox != null)
         {
-            _sequence = _sequence.TakeWhile(x => x.IsUnknown == true || x.Type == keyType.Type || x.Type == ElementTypes.Box_Special || x.Type == ElementTypes.Box_Bomb).ToList();
+            _sequence = _sequence.TakeWhile(x => x.IsUnknown == true || x.Type == keyBox.Type || x.Type == ElementTypes.Box_Special || x.Type == ElementTypes.Box_Bomb).ToList();
         }
 
         for (int i = 0; i < _sequence.Count; i++)
@@ -136,12 +136,12 @@ public class Box : Element
             }
 
             // With no key colour, only a leading run of special boxes can match.
-            if (_sequence[i].Type != ElementTypes.Box_Special && keyType == null)
+            if (_sequence[i].Type != ElementTypes.Box_Special && keyBox == null)
             {
                 break;
             }
 
-            if (_sequence[i].Type == ElementTypes.Box_Special || (_sequence[i].Type == keyType.Type && _sequence[i].IsUnknown == false))
+            if (_sequence[i].Type == ElementTypes.Box_Special || (_sequence[i].Type == keyBox.Type && _sequence[i].IsUnknown == false))
             {
                 if ((i == 0 || i == _sequence.Count - 1) && _sequence[i].IsUnknown == true)
                 {
@@ -156,7 +156,6 @@ public class Box : Element
             }
         }
 
-        // Destroy all the unknown items on the selection but keep them in the SelectedList
         for (int i = 0; i < _brokenItemsList.Count; i++)
         {
             // Only inner hidden or locked boxes are revealed or unlocked here, and a recheck is

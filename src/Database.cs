@@ -135,9 +135,9 @@ public class Database : MonoBehaviour
     {
         try
         {
-            var floorTexture = new Texture2D(1, 1);
-            floorTexture.LoadImage(_bytes);
-            return floorTexture;
+            var texture = new Texture2D(1, 1);
+            texture.LoadImage(_bytes);
+            return texture;
         }
         catch
         {
