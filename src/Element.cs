@@ -54,11 +54,6 @@ public class Element : Resource, IPointerClickHandler, IPointerEnterHandler, IPo
             return;
         }
 
-        if (IsDead)
-        {
-            return;
-        }
-
         IsOver = true;
         SetEmissiveColor(new Color(0.1f, 0.1f, 0.1f, 1f));
     }
