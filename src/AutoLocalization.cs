@@ -7,7 +7,8 @@ public class AutoLocalization : MonoBehaviour {
 
 	void OnEnable() {
 		Localization.OnLanguageChanged += this.OnChangeLanguage;
-		// A change made while disabled was missed, so the current language is applied again here.
+		// The subscription only catches later changes, and one made while disabled was missed, so the
+		// current language is applied here, on the first enable and on each one after.
 		OnChangeLanguage();
 	}
 	
@@ -20,12 +21,6 @@ public class AutoLocalization : MonoBehaviour {
 		Field_Label = this.GetComponent<TMP_Text>();
 	}
 
-	// Use this for initialization
-	void Start () {
-		// The subscription only catches later changes, so the current language is applied here.
-		OnChangeLanguage();
-	}
-	
 	private void OnChangeLanguage() {
 		Field_Label.text = Localization.GetText(XML_Key);
 	}
